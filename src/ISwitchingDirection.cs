@@ -1,0 +1,7 @@
+/// <summary>
+/// Something that changes the direction of a ball that hits it.
+/// </summary>
+public interface ISwitchingDirection
+{
+    void SwitchDirection(Ball ball);
+}
