@@ -77,11 +77,17 @@ public class GameTests
         return skin.gameObject;
     }
 
-    [Fact]
-    public void PlayerAndBallsTakeTheChosenSkin()
+    // What a ball looks for when it starts: the skins and the field.
+    static void SkinsAndField()
     {
         new GameObject("Skins").AddComponent<PlayerSkinHolder>().playerSkins = new[] { Skin("Default", Color.white, 0), Skin("Blue", Color.blue, 100) };
         new GameObject("GameField") { tag = "Game Field" }.transform.localScale = new Vector3(5, 8, 1);
+    }
+
+    [Fact]
+    public void PlayerAndBallsTakeTheChosenSkin()
+    {
+        SkinsAndField();
         var ball = Engine.Prefab("Ball", typeof(Ball));
         ball.SetActive(false);
         var prefab = Engine.Prefab("Player", typeof(SpriteRenderer), typeof(Player)).GetComponent<Player>();
@@ -106,6 +112,18 @@ public class GameTests
             }
             UnityEngine.Object.Destroy(player);
         }
+    }
+
+    [Fact]
+    public void ABallThatHitsADirectionSwitchGoesOffAnotherWay()
+    {
+        SkinsAndField();
+        var switchCell = new GameObject("Switch", typeof(BoxCollider2D), typeof(SwitchingDirectionCell)) { tag = "Swith Direction", layer = LayerMask.NameToLayer("Hitable") };
+        switchCell.transform.position = new Vector3(0, 2, 0);
+        var ball = Make<Ball>(b => (b.ballSpeed, b.moveDirection, b.transform.localScale) = (12, Vector3.up, new Vector3(0.2f, 0.2f, 0.2f)));
+        Steps(0.2f);
+        Assert.True(ball.moveDirection != Vector3.up);
+        Assert.Equal(1, Vector2.Distance(Vector2.zero, ball.moveDirection), 3);
     }
 
     [Fact]

@@ -58,7 +58,7 @@ public class HostTests
         }
         host.StandardInput.Close();
         while (Next()) { }
-        host.WaitForExit();
+        if (!host.WaitForExit(60000)) host.Kill();
         return string.Join("\n", output).Split("\n> ");
     }
 
