@@ -211,7 +211,7 @@ namespace UnityEngine
             var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer, activeSelf = source.activeSelf, isPrefab = parent == null };
             copy.transform.Link(parent?.transform);
             var from = source.transform;
-            var to = from is RectTransform fromRect ? copy.transform.ToRect() : copy.transform;
+            var to = from is RectTransform ? copy.transform.ToRect() : copy.transform;
             if (to is RectTransform toRect) (toRect.anchorMin, toRect.anchorMax) = (((RectTransform)from).anchorMin, ((RectTransform)from).anchorMax);
             (to.localPosition, to.localScale, to.rotation) = (from.localPosition, from.localScale, from.rotation);
             map[source] = copy;
