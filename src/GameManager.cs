@@ -164,6 +164,7 @@ public class GameManager : MonoBehaviour
     {
         ResetGame();
 
+        uIManager.MainMenuScreen.Fill(playerDataManager.Data.Coins);
         uIManager.screenManager.Set("MainMenuScreen");
     }
 

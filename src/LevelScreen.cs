@@ -30,6 +30,8 @@ public class LevelScreen : MonoBehaviour
         coinsText.text = coins.ToString();
         highscoreText.text = highscore.ToString();
         UpdateLevel(level);
+        GameManager_TimeScaleChanged(Time.timeScale);
+        GameManager_OnPause(false);
     }
 
     public void UpdateLevel(int level)

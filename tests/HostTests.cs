@@ -157,11 +157,13 @@ public class HostTests
     [Fact]
     public void PauseStopsTimeShowsThePanelAndBannerAndLocksInput()
     {
-        var s = Run("play", "esc", "drag 540 900 540 700", "resume", "drag 540 900 540 700");
+        var s = Run("play", "esc", "drag 540 900 540 700", "resume", "drag 540 900 540 700", "esc", "menu", "play");
         Assert.Contains("Speed: x0\nPaused: Paused\nbanner\n", s[2]);
         Assert.DoesNotContain("aim", s[3]);
         Assert.Contains("Speed: x1\nplayer", s[4]);
         Assert.Contains("aim", s[5]);
+        Assert.Contains("Speed: x1\n", s[8]);
+        Assert.DoesNotContain("Paused", s[8]);
     }
 
     [Fact]
@@ -185,12 +187,12 @@ public class HostTests
     [Fact]
     public void MenuEmptiesTheFieldAndKeepsTheSavedRun()
     {
-        Board(3, 2, 0, (CellType.Square, 5, -2.09f, 2.08f));
-        var s = Run("play", "menu", "play");
-        Assert.Contains("[MainMenuScreen]", s[2]);
-        Assert.DoesNotContain("player", s[2]);
-        Assert.Contains("Level: 3", s[3]);
-        Assert.Contains("Square 5 (-2.09, 2.08)", s[3]);
+        Board(3, 2, 0, (CellType.Square, 5, -2.09f, 2.08f), (CellType.Bonus_Coin, 1, 0, -1.5f));
+        var s = Run("play", Up, "menu", "play");
+        Assert.Contains("[MainMenuScreen]\nCoins: 1\n", s[3]);
+        Assert.DoesNotContain("player", s[3]);
+        Assert.Contains("Level: 4", s[4]);
+        Assert.Contains("Square 5 (-2.09, 1.24)", s[4]);
     }
 
     [Fact]
