@@ -226,13 +226,17 @@ namespace UnityEngine
             return copy;
         }
 
+        // Unity's rule for a serialised field: public or [SerializeField], not [NonSerialized], not readonly.
+        internal static bool IsSerialized(FieldInfo field) =>
+            (field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute)) && !field.IsInitOnly;
+
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
             for (var type = from.GetType(); type != typeof(Component); type = type.BaseType)
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute))) continue;
+                    if (!IsSerialized(field)) continue;
                     var value = field.GetValue(from);
                     field.SetValue(to, value is Object obj && map.TryGetValue(obj, out var mapped) ? mapped : value);
                 }
