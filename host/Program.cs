@@ -321,7 +321,7 @@ static class Program
         level.coinsText = Text(level.gameObject, "Coins");
         level.highscoreText = Text(level.gameObject, "Best");
         level.levelText = Text(level.gameObject, "Level");
-        level.speedText = Text(level.gameObject, "Speed", "x1");
+        level.speedText = Text(level.gameObject, "Speed");
         level.pausePanel = Child(level.gameObject, "PausePanel");
         Text(level.pausePanel, "Paused", "Paused");
         level.pausePanel.SetActive(false);
