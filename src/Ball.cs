@@ -124,8 +124,8 @@ public class Ball : MonoBehaviour
         return new Rect()
         {
             position = obj.position,
-            min = new Vector2(-obj.lossyScale.x / 2, -obj.lossyScale.y / 2),
-            max = new Vector2(obj.lossyScale.x / 2, obj.lossyScale.y / 2)
+            min = new Vector2(obj.position.x - obj.lossyScale.x / 2, obj.position.y - obj.lossyScale.y / 2),
+            max = new Vector2(obj.position.x + obj.lossyScale.x / 2, obj.position.y + obj.lossyScale.y / 2)
         };
     }
     #endregion

@@ -7,9 +7,10 @@ public static class DataManager<T> where T : new()
     public static void Save(T data, string filePath)
     {
         BinaryFormatter bf   = new BinaryFormatter();
-        FileStream file      = File.Open(Application.persistentDataPath + "/" + filePath, FileMode.OpenOrCreate);
-        bf.Serialize(file, data);
-        file.Close();
+        using (FileStream file = File.Open(Application.persistentDataPath + "/" + filePath, FileMode.OpenOrCreate))
+        {
+            bf.Serialize(file, data);
+        }
     }
 
     public static T Load(string filePath)
@@ -17,9 +18,11 @@ public static class DataManager<T> where T : new()
         if (File.Exists(Application.persistentDataPath + "/" + filePath))
         {
             BinaryFormatter bf   = new BinaryFormatter();
-            FileStream file      = File.Open(Application.persistentDataPath + "/" + filePath, FileMode.Open);
-            T data = (T)bf.Deserialize(file);
-            file.Close();
+            T data;
+            using (FileStream file = File.Open(Application.persistentDataPath + "/" + filePath, FileMode.Open))
+            {
+                data = (T)bf.Deserialize(file);
+            }
             Debug.Log("File " + filePath + " loaded");
             return data;
         }

@@ -94,6 +94,29 @@ public class GameManager : MonoBehaviour
     }
     #endregion Start
 
+    private void OnDestroy()
+    {
+        InputController.OnSwipe -= OnSwipe;
+        InputController.OnEscapePressed -= InputController_OnEscapePressed;
+
+        Player.ShootingStarted -= OnTurnStarted;
+        Player.ShootingEnded -= OnTurnEnded;
+
+        LevelScreen.OnForwardPressed -= LevelScreen_OnForwardPressed;
+        LevelScreen.OnResume -= LevelScreen_OnResume;
+        LevelScreen.OnExit -= LevelScreen_OnExit;
+        LevelScreen.OnMenu -= LevelScreen_OnMenu;
+
+        MainMenuScreen.OnExitPressed -= MainMenuScreen_OnExitPressed;
+
+        AdManager.OnAdShown -= AdManager_OnAdShown;
+
+        CollectableBall.OnObjectDestroyed -= OnCellObjectDestroyed;
+        CollectableStar.OnObjectDestroyed -= OnCellObjectDestroyed;
+
+        Cell.OnObjectDestroyed -= OnCellObjectDestroyed;
+    }
+
     private void OnCellObjectDestroyed(GameObject obj)
     {
         cells.Remove(obj);
@@ -122,7 +145,8 @@ public class GameManager : MonoBehaviour
         GameField.gameObject.SetActive(true);
         SetupPlayer(savedState.playerPosition);
 
-        // The player starts with one ball, so only the extra balls are added.
+        // The saved balls are added before the player's Start, which then adds no starting ball;
+        // a save of one ball is left to that starting ball.
         if(savedState.playerBalls > 1)
         {
             player.GetComponent<Player>().AddBall(savedState.playerBalls);
@@ -289,15 +313,20 @@ public class GameManager : MonoBehaviour
     private async void OnTurnEnded(Player obj)
     {
         await Task.Delay(TimeSpan.FromSeconds(0.55f));
+        // A menu, exit or restart during a wait has destroyed this player: the turn ends there.
+        if (obj == null) return;
 
-        // Any speed-up from the forward button is reset to normal speed at the end of each turn.
-        ChangeTimeScale();
+        // Any speed-up from the forward button is reset to normal speed at the end of each turn;
+        // a pause keeps the time stopped and the input locked until it is resumed.
+        ChangeTimeScale(isPaused ? 0 : 1);
         BuildRowWide();
-        await Task.Delay(TimeSpan.FromSeconds(0.45f));
+        await Task.Delay(TimeSpan.FromSeconds(0.55f));
+        if (obj == null) return;
 
         if (CheckLoose())
         {
             await Task.Delay(TimeSpan.FromSeconds(0.45f));
+            if (obj == null) return;
             GameOver();
         }
         else
@@ -305,7 +334,7 @@ public class GameManager : MonoBehaviour
             // Saving happens only after a turn that did not end the game, so a saved state never
             // holds a lost board.
             SaveGame();
-            inputController.State = InputController.InputState.Unlocked;
+            inputController.State = isPaused ? InputController.InputState.Locked : InputController.InputState.Unlocked;
         }
 
     }

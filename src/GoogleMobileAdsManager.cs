@@ -34,16 +34,23 @@ public class GoogleMobileAdsManager : MonoBehaviour
 
     public void Start()
     {
+        playerDataManager = FindObjectOfType<PlayerDataManager>();
+
+#if UNITY_IOS
+        string appId = iphoneAppId;
+#else
         string appId = androidAppId;
+#endif
 
         MobileAds.Initialize(testMode ? testAppId : appId);
 
         RequestBanner();
 
-        playerDataManager = FindObjectOfType<PlayerDataManager>();
-
-
         bannerView.OnAdOpening += new System.EventHandler<System.EventArgs>(HandleOnAdOpened);
+    }
+    private void OnDestroy()
+    {
+        bannerView.Destroy();
     }
     private void HandleOnAdOpened(object sender, EventArgs e)
     {
@@ -82,7 +89,8 @@ public class GoogleMobileAdsManager : MonoBehaviour
             adClickedCount = 0;
         }
 
-        if (adClickedCount < adClicksInARow)
+        // The saved cooldown also holds after a restart, when the click count starts again at 0.
+        if (adClickedCount < adClicksInARow && currentTime >= playerDataManager.Data.NextAdTime)
         {
             return true;
         }
@@ -90,7 +98,11 @@ public class GoogleMobileAdsManager : MonoBehaviour
     }
     private void RequestBanner()
     {
+#if UNITY_IOS
+        string adUnitId = iphoneAdUnitId;
+#else
         string adUnitId = androidAdUnitId;
+#endif
 
         // SmartBanner is always used, so the adSize field has no effect here.
         bannerView = new BannerView(testMode ? testUnitId : adUnitId, AdSize.SmartBanner, adPosition);
@@ -111,6 +123,6 @@ public class GoogleMobileAdsManager : MonoBehaviour
 
         bannerView.LoadAd(request);
 
-        bannerView.Show();
+        Show();
     }
 }

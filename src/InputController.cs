@@ -29,6 +29,11 @@ public class InputController : MonoBehaviour
     }
     #endregion Start
 
+    private void OnDestroy()
+    {
+        GameManager.OnPause -= GameManager_OnPause;
+    }
+
     private void GameManager_OnPause(bool isPaused)
     {
         var player = FindObjectOfType<Player>();
@@ -54,10 +59,15 @@ public class InputController : MonoBehaviour
         {
             Vector2 tempSwipeStartPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             RaycastHit2D hit = Physics2D.Raycast(tempSwipeStartPosition, Vector2.zero);
-            // A press counts only when it starts on the collider named like SwipeZone.
+            // A press counts only when it starts on the collider named like SwipeZone; a press
+            // elsewhere drops the start point that a tap left behind.
             if (hit.collider != null && hit.collider.name == SwipeZone.name)
             {
                 SwipeStartPosition = tempSwipeStartPosition;
+            }
+            else
+            {
+                SwipeStartPosition = Vector2.zero;
             }
         }
         // A zero start point means "no swipe in progress", so a swipe that truly starts at the

@@ -25,6 +25,12 @@ public class LevelScreen : MonoBehaviour
         GameManager.OnPause += GameManager_OnPause;
     }
 
+    private void OnDestroy()
+    {
+        GameManager.TimeScaleChanged -= GameManager_TimeScaleChanged;
+        GameManager.OnPause -= GameManager_OnPause;
+    }
+
     public void Fill(int coins, int highscore, int level)
     {
         coinsText.text = coins.ToString();

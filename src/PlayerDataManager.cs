@@ -27,6 +27,12 @@ public class PlayerDataManager : MonoBehaviour
         PlayerData.OnSave += PlayerData_OnSave;
     }
 
+    private void OnDestroy()
+    {
+        PlayerData.OnPlayerDataChange -= OnDataChange;
+        PlayerData.OnSave -= PlayerData_OnSave;
+    }
+
     private void PlayerData_OnSave(PlayerData data)
     {
         OnDataChange(data);
@@ -44,10 +50,20 @@ public class PlayerDataManager : MonoBehaviour
         string jsonString = new PlayerData().ToString();
         if (File.Exists(filename))
         {
-            FileStream file = File.Open(filename, FileMode.Open);
-            jsonString = ReadSavedString(file);
-            file.Close();
-            Debug.Log("File " + filename + " loaded: " + jsonString);
+            try
+            {
+                using (FileStream file = File.Open(filename, FileMode.Open))
+                {
+                    jsonString = ReadSavedString(file);
+                }
+                Debug.Log("File " + filename + " loaded: " + jsonString);
+            }
+            catch (IOException e)
+            {
+                // A file that can't be read leaves the fresh data, which the next change writes
+                // over it.
+                Debug.LogError(e);
+            }
         }
 
         // Fields are overwritten in the existing _data, so references taken before Load still see
@@ -59,9 +75,10 @@ public class PlayerDataManager : MonoBehaviour
     {
         string data = JsonUtility.ToJson(_data);
         // FileMode.Create cuts the old file first, so a failed write leaves it partial.
-        FileStream file = File.Open(filename, FileMode.Create);
-        WriteSavedString(file, data);
-        file.Close();
+        using (FileStream file = File.Open(filename, FileMode.Create))
+        {
+            WriteSavedString(file, data);
+        }
     }
 
     public void Delete()

@@ -49,6 +49,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request) => loaded = request;
         public void Show() => shown = loaded != null ? this : shown;
         public void Hide() => shown = shown == this ? null : shown;
+        public void Destroy() => Hide();
 
         public static bool Showing => shown != null;
 

@@ -127,6 +127,29 @@ public class GameTests
     }
 
     [Fact]
+    public void ABallLandsWhenItIsOutsideTheFieldWhereverTheFieldStands()
+    {
+        SkinsAndField();
+        GameObject.FindGameObjectWithTag("Game Field").transform.position = new Vector3(10, 0, 0);
+        int landed = 0;
+        Action<Ball> count = _ => landed++;
+        Ball.BallLanded += count;
+        try
+        {
+            var ball = Make<Ball>(b => b.transform.position = new Vector3(10, 0, 0));
+            Steps(3.1f);
+            Assert.Equal(0, landed);
+            ball.transform.position = Vector3.zero;
+            Steps(3.1f);
+            Assert.Equal(1, landed);
+        }
+        finally
+        {
+            Ball.BallLanded -= count;
+        }
+    }
+
+    [Fact]
     public void ShopItemShowsItsSkinAndEntitiesCopyIt()
     {
         var blue = Skin("Blue", Color.blue, 100);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -26,7 +27,8 @@ public class HostTests
                                            level, 1, 3, balls, new Vector3(playerX, -3.54f, 0));
 
     // Each command goes in once the screen of the one before is printed; one marked ! goes in
-    // while the one before still runs. Returns what the start and each command printed.
+    // while the one before still runs; "sleep" lets a second pass with no command. Returns what
+    // the start and each command printed.
     string[] Run(params string[] commands)
     {
         var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
@@ -52,6 +54,11 @@ public class HostTests
         {
             bool whileRunning = command.StartsWith("!");
             while ((whileRunning ? !output.Contains("> " + previous) : printsDue > 0) && Next()) { }
+            if (command == "sleep")
+            {
+                Thread.Sleep(1000);
+                continue;
+            }
             previous = command.TrimStart('!');
             host.StandardInput.WriteLine(previous);
             printsDue++;
@@ -85,10 +92,11 @@ public class HostTests
     public void DraggingAimsWhiteInsideTheAnglesGreyOutsideAndNotDownwards()
     {
         Board(1, 1, 0, (CellType.Square, 5, 0, 1.5f));
-        var s = Run("play", "drag 540 900 540 700", "drag 540 900 340 890", "drag 540 900 540 1100");
+        var s = Run("play", "drag 540 900 540 700", "drag 540 900 340 890", "drag 540 900 540 1100", "swipe 540 1000 540 1010", "drag 540 100 540 50");
         Assert.Contains("aim RGBA(1.000, 1.000, 1.000, 1.000): (0.00, -3.04) (0.00, -0.11) (0.00, -2.62)", s[2]);
         Assert.Contains("aim RGBA(0.500, 0.500, 0.500, 0.500): ", s[3]);
         Assert.DoesNotContain("aim", s[4]);
+        Assert.DoesNotContain("aim", s[6]);
     }
 
     [Fact]
@@ -164,6 +172,10 @@ public class HostTests
         Assert.Contains("aim", s[5]);
         Assert.Contains("Speed: x1\n", s[8]);
         Assert.DoesNotContain("Paused", s[8]);
+
+        var waiting = Run("play", Up, "!land", "!esc", "sleep", "wait 1", "sleep", "wait 1", "drag 540 900 540 700")[7];
+        Assert.Contains("Speed: x0\nPaused: Paused\n", waiting);
+        Assert.DoesNotContain("aim", waiting);
     }
 
     [Fact]
@@ -193,6 +205,9 @@ public class HostTests
         Assert.DoesNotContain("player", s[3]);
         Assert.Contains("Level: 4", s[4]);
         Assert.Contains("Square 5 (-2.09, 1.24)", s[4]);
+
+        var again = Run("play", Up, "!land", "!menu", "sleep", "play");
+        Assert.Equal(again[1].Split("Level: ")[1][0], again[5].Split("Level: ")[1][0]);
     }
 
     [Fact]
@@ -254,5 +269,6 @@ public class HostTests
         Assert.DoesNotContain("\nbanner\n", s[3]);
         Assert.Contains("[GameOverScreen]", s[5]);
         Assert.DoesNotContain("\nbanner\n", s[5]);
+        Assert.DoesNotContain("\nbanner\n", Run()[0]);
     }
 }
