@@ -33,7 +33,7 @@ public class CanvasRendererColorChanger : MonoBehaviour
     private Image[] children;
     private float timer;
     private int currentColorIndex;
-    private bool thisObjectHasTMPro;
+    private bool thisObjectHasImage;
 
     private enum AffectObjects { ThisObjectOnly, ChildrenOnly, ThisObjectAndChildren} 
 
@@ -52,7 +52,7 @@ public class CanvasRendererColorChanger : MonoBehaviour
             // if this object has an Image then its always the first in array
             if(GetComponent<Image>())
             {
-                thisObjectHasTMPro = true;
+                thisObjectHasImage = true;
             }
 
             children = transform.GetComponentsInChildren<Image>();
@@ -94,7 +94,7 @@ public class CanvasRendererColorChanger : MonoBehaviour
         int i = 0;
 
         // if affects children only and this object has an image it will not count because its not intended to affect it
-        if (ObjectsToAffect == AffectObjects.ChildrenOnly && thisObjectHasTMPro)
+        if (ObjectsToAffect == AffectObjects.ChildrenOnly && thisObjectHasImage)
         {
             i = 1;
         }

@@ -38,7 +38,7 @@ public class ImageColorChanger : MonoBehaviour
 
     float timer;
     int currentColorIndex;
-    bool thisObjectHasTMPro;
+    bool thisObjectHasImage;
     enum AffectObjects
     {
         ThisObjectOnly,
@@ -55,11 +55,10 @@ public class ImageColorChanger : MonoBehaviour
         }
         else
         {
-            // The flag is set whenever this object has its own Image, despite its name, and
-            // GetComponentsInChildren returns that Image first.
+            // GetComponentsInChildren returns this object's own Image first.
             if (GetComponent<Image>())
             {
-                thisObjectHasTMPro = true;
+                thisObjectHasImage = true;
             }
             items = transform.GetComponentsInChildren<Image>();
         }
@@ -106,7 +105,7 @@ public class ImageColorChanger : MonoBehaviour
         int i = 0;
 
         // With ChildrenOnly, the loop skips index 0, which is this object's own Image.
-        if (ObjectsToAffect == AffectObjects.ChildrenOnly && thisObjectHasTMPro)
+        if (ObjectsToAffect == AffectObjects.ChildrenOnly && thisObjectHasImage)
         {
             i = 1;
         }
@@ -125,7 +124,7 @@ public class ImageColorChanger : MonoBehaviour
     void ChangeColor2()
     {
         int i = 0;
-        if (ObjectsToAffect == AffectObjects.ChildrenOnly && thisObjectHasTMPro)
+        if (ObjectsToAffect == AffectObjects.ChildrenOnly && thisObjectHasImage)
         {
             i = 1;
         }
@@ -160,7 +159,7 @@ public class ImageColorChanger : MonoBehaviour
         Debug.Log("currentColorIndex, colorPalette.colors.Length: " + currentColorIndex + " " + colorPalette.colors.Length);
         int i = 0;
 
-        if (ObjectsToAffect == AffectObjects.ChildrenOnly && thisObjectHasTMPro)
+        if (ObjectsToAffect == AffectObjects.ChildrenOnly && thisObjectHasImage)
         {
             i = 1;
         }
