@@ -154,7 +154,7 @@ public class GameManager : MonoBehaviour
 
         foreach (var obj in savedState.gridObjects)
         {
-            var newObject = Instantiate(saveHelper.GetObjectBType(obj.type));
+            var newObject = Instantiate(saveHelper.GetObjectByType(obj.type));
             newObject.transform.localScale = new Vector3(cellSideLength - cellPadding, cellSideLength - cellPadding, 1);
             newObject.transform.position = obj.position;
             if (obj.type == CellType.Bonus_Circle)

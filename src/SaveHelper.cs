@@ -14,7 +14,7 @@ public class SaveHelper : MonoBehaviour
     /// <summary>
     /// Maps a saved type to its prefab.
     /// </summary>
-    public GameObject GetObjectBType(CellType type)
+    public GameObject GetObjectByType(CellType type)
     {
         switch (type)
         {

@@ -289,8 +289,8 @@ public class GameTests
             (h.cellSquare, h.cellTriangle, h.cellTriangle_90, h.cellTriangle_180) = (prefabs[CellType.Square], prefabs[CellType.Triangle], prefabs[CellType.Triangle_90], prefabs[CellType.Triangle_180]);
             (h.cellTriangle_270, h.cellCirlce, h.cellCoin, h.cellSwitchDirection) = (prefabs[CellType.Triangle_270], prefabs[CellType.Bonus_Circle], prefabs[CellType.Bonus_Coin], prefabs[CellType.Switch_Direction]);
         });
-        Assert.All(prefabs, p => Assert.Same(p.Value, helper.GetObjectBType(p.Key)));
-        Assert.DoesNotContain(helper.GetObjectBType((CellType)99), prefabs.Values);
+        Assert.All(prefabs, p => Assert.Same(p.Value, helper.GetObjectByType(p.Key)));
+        Assert.DoesNotContain(helper.GetObjectByType((CellType)99), prefabs.Values);
     }
 
     [Fact]
