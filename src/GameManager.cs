@@ -19,7 +19,7 @@ public class GameManager : MonoBehaviour
     public float playerSize;
     private Vector3 playerStartPosition;
     private float cellSpawnProbabilities;
-    private float cellSideTMP;
+    private float rawCellSide;
     private float cellPadding;
     private float cellSideLength;
     private float cellSpawnStartPositionX;
@@ -367,9 +367,9 @@ public class GameManager : MonoBehaviour
     {
         // The loss line sits one cell above the lowest whole row that fits in the field, measured
         // from the top edge in field-local units, so a block reaching it ends the run.
-        float cellsNumberScreenY = GameField.transform.lossyScale.y / cellSideTMP;
+        float cellsNumberScreenY = GameField.transform.lossyScale.y / rawCellSide;
         // Example: a field of height 10 with cells of side 1 gives 10 / 2 - 1 * 9 - 0.5 = -4.5.
-        var loosePosition = GameField.transform.localScale.y / 2 - (cellSideTMP * ((int)cellsNumberScreenY - 1)) - cellSideTMP / 2;
+        var loosePosition = GameField.transform.localScale.y / 2 - (rawCellSide * ((int)cellsNumberScreenY - 1)) - rawCellSide / 2;
         foreach (var cell in cells)
         {
             if (cell != null && cell.activeSelf)
@@ -413,11 +413,11 @@ public class GameManager : MonoBehaviour
         SwipeZone.transform.localScale = new Vector3(GameField.transform.localScale.x, GameField.transform.localScale.y, GameField.transform.localScale.z);
         SwipeZone.transform.position = new Vector3(gameFieldPlaceHolderPosition.x, gameFieldPlaceHolderPosition.y, -1);
 
-        cellSideTMP = GameField.transform.localScale.x / NumberOfColumns;
-        cellPadding = cellSideTMP * 0.05f;
+        rawCellSide = GameField.transform.localScale.x / NumberOfColumns;
+        cellPadding = rawCellSide * 0.05f;
         // Example: a field width of 6 with 6 columns gives a raw side of 1, padding of 0.05, and a
         // side length of 1 - 0.05 / 6, about 0.9917.
-        cellSideLength = cellSideTMP - cellPadding / NumberOfColumns;
+        cellSideLength = rawCellSide - cellPadding / NumberOfColumns;
         cellSpawnStartPositionX = -GameField.transform.localScale.x / 2 + cellSideLength / 2 + cellPadding / 2;
         cellSpawnStartPositionY = GameField.transform.localScale.y / 2;
     }
