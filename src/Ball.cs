@@ -63,8 +63,7 @@ public class Ball : MonoBehaviour
 
                     noHitTimer = 0;
 
-                    Vector3 v = moveDirection;
-                    moveDirection = Vector2.Reflect(v.normalized, hit.normal);
+                    moveDirection = Vector2.Reflect(moveDirection.normalized, hit.normal);
                     break;
 
                 case "Bonus":

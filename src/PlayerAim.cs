@@ -13,7 +13,7 @@ public class PlayerAim : MonoBehaviour
         int lineCount = FindObjectOfType<Player>().aimLines;
         for (int l = 0; l < lineCount; l++)
         {
-            GameObject line = Instantiate(linePrefab, transform);
+            Instantiate(linePrefab, transform);
         }
 
         lines = GetComponentsInChildren<LineRenderer>();

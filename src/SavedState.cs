@@ -47,28 +47,28 @@ public class SavedState
     {
         for (int i = 0; i < grid.childCount; i++)
         {
-            Transform a = grid.GetChild(i);
+            Transform child = grid.GetChild(i);
             // Inactive objects, such as destroyed cells or bonuses already taken, are not saved.
-            if (!a.gameObject.activeInHierarchy) continue;
+            if (!child.gameObject.activeInHierarchy) continue;
 
-            if (grid.GetChild(i).GetComponent<Cell>())
+            if (child.GetComponent<Cell>())
             {
-                Cell cell = a.GetComponent<Cell>();
+                Cell cell = child.GetComponent<Cell>();
                 gridObjects.Add(new SavedObject(cell.type, cell.Strength, cell.transform.position));
             }
-            else if (a.GetComponent<CollectableBall>())
+            else if (child.GetComponent<CollectableBall>())
             {
-                CollectableBall cell = grid.GetChild(i).GetComponent<CollectableBall>();
+                CollectableBall cell = child.GetComponent<CollectableBall>();
                 gridObjects.Add(new SavedObject(cell.type, cell.amount, cell.transform.position));
             }
-            else if (a.GetComponent<CollectableStar>())
+            else if (child.GetComponent<CollectableStar>())
             {
-                CollectableStar cell = grid.GetChild(i).GetComponent<CollectableStar>();
+                CollectableStar cell = child.GetComponent<CollectableStar>();
                 gridObjects.Add(new SavedObject(cell.type, cell.amount, cell.transform.position));
             }
-            else if (a.GetComponent<SwitchingDirectionCell>())
+            else if (child.GetComponent<SwitchingDirectionCell>())
             {
-                SwitchingDirectionCell cell = a.GetComponent<SwitchingDirectionCell>();
+                SwitchingDirectionCell cell = child.GetComponent<SwitchingDirectionCell>();
                 // Switch cells have no amount, so 0 is stored.
                 gridObjects.Add(new SavedObject(cell.type, 0, cell.transform.position));
             }
