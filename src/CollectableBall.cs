@@ -25,7 +25,7 @@ public class CollectableBall : MonoBehaviour, ICollectable
         transform.localScale = transform.localScale / 2.5f;
 
         // this just updates the scale of BallBorder parent thats why 1.15f was choosen
-        startScale = borderTransform.transform.localScale * 1.15f;
+        startScale = borderTransform.localScale * 1.15f;
 
         // otherwise they all will be in the same phase
         count = UnityEngine.Random.Range(0f, Mathf.PI);
@@ -42,6 +42,6 @@ public class CollectableBall : MonoBehaviour, ICollectable
     void Update()
     {
         count += Time.deltaTime;
-        borderTransform.transform.localScale = startScale * (1f + 0.1f * Mathf.Sin(count * 10f));
+        borderTransform.localScale = startScale * (1f + 0.1f * Mathf.Sin(count * 10f));
     }
 }

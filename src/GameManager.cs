@@ -142,7 +142,7 @@ public class GameManager : MonoBehaviour
         currentMinCellStrength = savedState.minCellStrength;
         currentMaxCellStrength = savedState.maxCellStrength;
 
-        GameField.gameObject.SetActive(true);
+        GameField.SetActive(true);
         SetupPlayer(savedState.playerPosition);
 
         // The saved balls are added before the player's Start, which then adds no starting ball;
@@ -269,7 +269,7 @@ public class GameManager : MonoBehaviour
     private void ShowGameField()
     {
         SetupPlayer();
-        GameField.gameObject.SetActive(true);
+        GameField.SetActive(true);
 
 
         BuildRowWide();
@@ -354,7 +354,7 @@ public class GameManager : MonoBehaviour
         }
 
         inputController.State = InputController.InputState.Locked;
-        GameField.gameObject.SetActive(false);
+        GameField.SetActive(false);
 
         uIManager.GameOverScreen.Fill(currentLevel, currentHighscore, isNewRecord);
         uIManager.screenManager.Set("GameOverScreen");

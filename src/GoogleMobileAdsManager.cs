@@ -46,7 +46,7 @@ public class GoogleMobileAdsManager : MonoBehaviour
 
         RequestBanner();
 
-        bannerView.OnAdOpening += new System.EventHandler<System.EventArgs>(HandleOnAdOpened);
+        bannerView.OnAdOpening += HandleOnAdOpened;
     }
     private void OnDestroy()
     {

@@ -133,13 +133,13 @@ public class Player : MonoBehaviour
         {
             ballsText.GetComponent<RectTransform>().anchorMin = new Vector2(ballsTextLeftPosition.x, ballsTextLeftPosition.y);
             ballsText.GetComponent<RectTransform>().anchorMax = new Vector2(ballsTextLeftPosition.width, ballsTextLeftPosition.height);
-            ballsText.GetComponent<TMPro.TextMeshProUGUI>().alignment = TMPro.TextAlignmentOptions.Right;
+            ballsText.alignment = TMPro.TextAlignmentOptions.Right;
         }
         else
         {
             ballsText.GetComponent<RectTransform>().anchorMin = new Vector2(ballsTextRightPosition.x, ballsTextRightPosition.y);
             ballsText.GetComponent<RectTransform>().anchorMax = new Vector2(ballsTextRightPosition.width, ballsTextRightPosition.height);
-            ballsText.GetComponent<TMPro.TextMeshProUGUI>().alignment = TMPro.TextAlignmentOptions.Left;
+            ballsText.alignment = TMPro.TextAlignmentOptions.Left;
         }
     }
 
@@ -280,7 +280,7 @@ public class Player : MonoBehaviour
     {
         // The cast radius is half the player's world x scale, so the aim path follows a ball of
         // the player's size.
-        var points = CalculateCircleHitReflection((Vector2)transform.position, transform.lossyScale.x / 2, swipeDirection, 100f, 1 << LayerMask.NameToLayer("Hitable"), aimLines);
+        var points = CalculateCircleHitReflection(transform.position, transform.lossyScale.x / 2, swipeDirection, 100f, 1 << LayerMask.NameToLayer("Hitable"), aimLines);
 
         if (points.Count > 0)
         {
