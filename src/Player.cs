@@ -227,7 +227,7 @@ public class Player : MonoBehaviour
     bool IsAimAtAppropriateAngle(Vector2 Direction, float minAngle, float maxAngle)
     {
         // Atan2 gives -180..180 degrees; 0 is right, 90 is straight up.
-        float angles = (180 / Mathf.PI) * Mathf.Atan2(Direction.y, Direction.x);
+        float angles = Mathf.Rad2Deg * Mathf.Atan2(Direction.y, Direction.x);
         if (angles >= minAngle && angles <= maxAngle)
         {
             return true;
