@@ -12,7 +12,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Jobs 18 to 24 and the rules under the saved game, run in this process on the engine stand-in:
+// The components and the rules under the saved game, run in this process on the engine stand-in:
 // components added to objects made for them, frames stepped, results read.
 public class GameTests
 {

@@ -8,7 +8,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 to 17, run as a user runs them: the host in its own process and data folder, commands on
+// The game run as a user runs it: the host in its own process and data folder, commands on
 // standard input, assertions on what it prints. A known board is a saved run written first.
 public class HostTests
 {
